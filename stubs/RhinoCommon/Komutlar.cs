@@ -1,0 +1,50 @@
+// Rhino'nun yerine geçen karşılık (stand-in): komut ve eklenti tabanları.
+using System;
+using System.Collections.Generic;
+
+namespace Rhino.Commands
+{
+    public enum Result { Success = 0, Cancel = 1, Nothing = 2, Failure = 3 }
+    public enum RunMode { Interactive = 0, Scripted = 1 }
+    public enum Style { None = 0, Hidden = 1, ScriptRunner = 2, Transparent = 4 }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public class CommandStyleAttribute : Attribute
+    {
+        public CommandStyleAttribute(Style styles) { Styles = styles; }
+        public Style Styles { get; private set; }
+    }
+
+    public abstract class Command
+    {
+        // Ana programın kurduğu bütün komutlar.
+        static readonly List<Command> kayitli = new List<Command>();
+
+        protected Command() { lock (kayitli) kayitli.Add(this); }
+
+        public abstract string EnglishName { get; }
+        protected abstract Result RunCommand(RhinoDoc doc, RunMode mode);
+
+        internal Result Calistir() { return RunCommand(RhinoDoc.Etkin, RunMode.Interactive); }
+
+        internal static Command Bul(string ad)
+        {
+            lock (kayitli)
+                return kayitli.Find(k => string.Equals(k.EnglishName, ad, StringComparison.OrdinalIgnoreCase));
+        }
+    }
+}
+
+namespace Rhino.PlugIns
+{
+    public enum LoadReturnCode { Success = 1, ErrorShowDialog = 0, ErrorNoDialog = -1 }
+    public enum PlugInLoadTime { Disabled = 0, AtStartup = 1, WhenNeeded = 2 }
+
+    public abstract class PlugIn
+    {
+        public virtual PlugInLoadTime LoadTime { get { return PlugInLoadTime.WhenNeeded; } }
+        protected virtual LoadReturnCode OnLoad(ref string errorMessage) { return LoadReturnCode.Success; }
+
+        internal LoadReturnCode Yukle(ref string hata) { return OnLoad(ref hata); }
+    }
+}
