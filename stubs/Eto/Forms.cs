@@ -101,9 +101,6 @@ namespace Eto.Forms
         {
             string t = string.IsNullOrEmpty(k.Text) ? " " : k.Text;
             var b = WF.TextFormatFlags.NoPadding;
-            if (k is WF.LinkLabel)   // LinkLabel GDI+ ile çizer: öyle ölçülür
-                using (var g = k.CreateGraphics())
-                    return SD.Size.Ceiling(g.MeasureString(t, k.Font));
             if (genislik < 0) return WF.TextRenderer.MeasureText(t, k.Font, SD.Size.Empty, b);
             var s = WF.TextRenderer.MeasureText(t, k.Font, new SD.Size(Math.Max(1, genislik), int.MaxValue), b | WF.TextFormatFlags.WordBreak);
             return new SD.Size(Math.Min(s.Width, genislik), s.Height);
@@ -118,11 +115,10 @@ namespace Eto.Forms
 
         internal TextControl(WF.Control yerli, params int[] pay) : base(yerli) { this.pay = pay; }
 
-        // Mono'nun LinkLabel'ı && ile bozuk çizer: onda kaçış burada çözülür.
         public string Text
         {
             get => metin;
-            set { metin = value; Yerli.Text = Yerli is WF.LinkLabel ? value?.Replace("&&", "&") : value; Degisti(); }
+            set { metin = value; Yerli.Text = value; Degisti(); }
         }
 
         internal override SD.Size Dogal(int genislik)
@@ -154,9 +150,10 @@ namespace Eto.Forms
 
     public class LinkButton : TextControl
     {
-        public LinkButton() : base(new WF.LinkLabel { AutoSize = false, UseMnemonic = false }, 6, 0, 0, 0)
+        // Mono'nun LinkLabel'ı son harfi kırpar: bağlantı mavi bir etiket.
+        public LinkButton() : base(new WF.Label { AutoSize = false, ForeColor = SD.Color.Blue, Cursor = WF.Cursors.Hand }, 2, 0, 0, 0)
         {
-            ((WF.LinkLabel)Yerli).LinkClicked += (s, e) => Click?.Invoke(this, EventArgs.Empty);
+            Yerli.Click += (s, e) => Click?.Invoke(this, EventArgs.Empty);
         }
 
         public event EventHandler<EventArgs> Click;

@@ -125,12 +125,7 @@ namespace EltaVio.Tests
 
         public static void Tikla(Control c)
         {
-            var bag = c as LinkLabel;
-            Konak.Arayuzde(() =>
-            {
-                if (bag != null) typeof(LinkLabel).GetMethod("OnLinkClicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(bag, new object[] { new LinkLabelLinkClickedEventArgs(bag.Links[0]) });
-                else typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { EventArgs.Empty });
-            });
+            Konak.Arayuzde(() => typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { EventArgs.Empty }));
         }
     }
 
