@@ -10,7 +10,7 @@ gecici=$(mktemp -d)
 python3 "$kok/stubs/lisans_sunucusu.py" --klasor "$gecici" --paketler "${1:-$gecici}" >"$gecici/adres" &
 sunucu=$!
 trap 'kill $sunucu' EXIT
-until [ -s "$gecici/adres" ]; do sleep 0.2; done
+until [ -s "$gecici/adres" ]; do kill -0 $sunucu; sleep 0.2; done
 cert-sync --quiet --user "$gecici/cert.pem"
 ayar="${XDG_CONFIG_HOME:-$HOME/.config}/BOOL/EltaVio"
 mkdir -p "$ayar"

@@ -34,6 +34,7 @@ namespace EltaVio.Tests
             sunucu = Process.Start(new ProcessStartInfo("python3", string.Format("\"{0}/stubs/lisans_sunucusu.py\" --port 0 --klasor \"{1}/sertifika\" --paketler \"{2}\"",
                 Meta("Kok"), kok, Paketler)) { UseShellExecute = false, RedirectStandardOutput = true });
             Adres = Regex.Match(sunucu.StandardOutput.ReadLine() ?? "", @"https://\S+").Value;
+            if (Adres == "") throw new InvalidOperationException("Lisans sunucusu karşılığı başlamadı.");
             Process.Start(new ProcessStartInfo("cert-sync", "--quiet --user \"" + kok + "/sertifika/cert.pem\"") { UseShellExecute = false }).WaitForExit();
             Yaz("BOOL/EltaVio/sunucu.txt", Adres);
             Yaz("BOOL/prilavan/dil.txt", "en");
