@@ -125,7 +125,7 @@ namespace PrilaVan
         internal static string BoolKlasoru =>
             Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "BOOL");
 
-        static string Klasor => Path.Combine(BoolKlasoru, string.IsNullOrEmpty(A.Klasor) ? A.Urun : A.Klasor);
+        internal static string Klasor => Path.Combine(BoolKlasoru, string.IsNullOrEmpty(A.Klasor) ? A.Urun : A.Klasor);
         static string HesapYolu => Path.Combine(Klasor, "hesap.json");
         static long Simdi => DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 

@@ -29,7 +29,6 @@ namespace PrilaVan
         public static string DurumMetni() { try { return durum() ?? ""; } catch { return ""; } }
 
         static UrunAyari A => Lisans.Ayar;
-        static string Klasor => Path.Combine(Lisans.BoolKlasoru, string.IsNullOrEmpty(A.Klasor) ? A.Urun : A.Klasor);
 
         static void Durum(Func<string> f)
         {
@@ -62,7 +61,7 @@ namespace PrilaVan
             }
         }
 
-        static string OtoYolu => Path.Combine(Klasor, "guncelleme.txt");
+        static string OtoYolu => Path.Combine(Lisans.Klasor, "guncelleme.txt");
 
         public static bool Otomatik
         {
@@ -71,7 +70,7 @@ namespace PrilaVan
             {
                 try
                 {
-                    Directory.CreateDirectory(Klasor);
+                    Directory.CreateDirectory(Lisans.Klasor);
                     File.WriteAllText(OtoYolu, value ? "1" : "0");
                 }
                 catch { }
@@ -186,7 +185,7 @@ namespace PrilaVan
             try
             {
                 Durum(() => Dil.T("Güncelleme indiriliyor…", "Downloading the update…"));
-                string klasor = Path.Combine(Klasor, "guncelleme");
+                string klasor = Path.Combine(Lisans.Klasor, "guncelleme");
                 Directory.CreateDirectory(klasor);
                 yol = Path.Combine(klasor, Path.GetFileName(new Uri(p.url).AbsolutePath));
                 using (var yanit = await Lisans.Http.GetAsync(p.url, HttpCompletionOption.ResponseHeadersRead).ConfigureAwait(false))
