@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using RhinoKonak;
@@ -37,6 +38,18 @@ namespace EltaVio.Tests
             Ortam.Al();
             Konak.Yukle(Ortam.Meta("Eklenti"));
             Assert.DoesNotContain("Toolbar group", Ortam.Al());
+            // Araç çubuğu değişince (başka damga) yeniden kurulur; dosyası yoksa söylenir.
+            Ortam.Yaz("BOOL/EltaVio/araccubugu_damga.txt", "eski");
+            Konak.Yukle(Ortam.Meta("Eklenti"));
+            Assert.Contains("Toolbar group Bool4Architecture: shown", Ortam.Al());
+            string rui = Path.ChangeExtension(Ortam.Meta("Eklenti"), ".rui");
+            File.Move(rui, rui + ".yok");
+            try
+            {
+                Assert.True(Konak.Calistir("EltaVio"));
+                Assert.Contains("EltaVio: toolbar file not found: " + rui, Ortam.Al());
+            }
+            finally { File.Move(rui + ".yok", rui); }
             Assert.False(Konak.Calistir("nosuch"));
             Assert.Contains("Unknown command: nosuch", Ortam.Al());
         }
