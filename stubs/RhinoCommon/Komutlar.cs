@@ -4,15 +4,14 @@ using System.Collections.Generic;
 
 namespace Rhino.Commands
 {
-    public enum Result { Success = 0, Cancel = 1, Nothing = 2, Failure = 3 }
-    public enum RunMode { Interactive = 0, Scripted = 1 }
-    public enum Style { None = 0, Hidden = 1, ScriptRunner = 2, Transparent = 4 }
+    public enum Result { Success, Cancel, Failure }
+    public enum RunMode { Interactive }
+    public enum Style { ScriptRunner }
 
     [AttributeUsage(AttributeTargets.Class)]
     public class CommandStyleAttribute : Attribute
     {
-        public CommandStyleAttribute(Style styles) { Styles = styles; }
-        public Style Styles { get; private set; }
+        public CommandStyleAttribute(Style styles) { }
     }
 
     public abstract class Command
@@ -37,8 +36,8 @@ namespace Rhino.Commands
 
 namespace Rhino.PlugIns
 {
-    public enum LoadReturnCode { Success = 1, ErrorShowDialog = 0, ErrorNoDialog = -1 }
-    public enum PlugInLoadTime { Disabled = 0, AtStartup = 1, WhenNeeded = 2 }
+    public enum LoadReturnCode { Success }
+    public enum PlugInLoadTime { AtStartup, WhenNeeded }
 
     public abstract class PlugIn
     {
