@@ -458,6 +458,7 @@ namespace PrilaVan
             if (bagla != null) { TarayiciAc(bekleyenUrl); return; }
             lock (Kilit) { if (hesap == null) Oku(); }
             bagla = new CancellationTokenSource();
+            sonHata = "";
             var ct = bagla.Token;
             Task.Run(async () =>
             {
@@ -511,7 +512,7 @@ namespace PrilaVan
                     }
                     if (!ct.IsCancellationRequested) sonHata = Dil.T("Bağlantı onaylanmadı (süre doldu); yeniden deneyin.", "The connection was not approved in time; please try again.");
                 }
-                catch (TaskCanceledException) { /* kullanıcı iptal etti */ }
+                catch (TaskCanceledException) when (ct.IsCancellationRequested) { /* kullanıcı iptal etti */ }
                 catch (Exception) { sonHata = Dil.T("Siteye ulaşılamadı. İnternet bağlantınızı kontrol edin.", "Could not reach the site. Please check your internet connection."); cevrimdisi = true; }
                 finally
                 {

@@ -118,7 +118,7 @@ namespace PrilaVan
                 Durum(() => Dil.T("Güncellemeler denetleniyor…", "Checking for updates…"));
                 var r = await Lisans.PostAsync("guncelleme", new Dictionary<string, object> { ["surum"] = A.Surum }).ConfigureAwait(false);
                 var g = r.Item2;
-                if (r.Item1 == 404)
+                if (r.Item1 == 404 && Json.Str(g, "durum") == "paket_yok")
                 {
                     Yeni = null;
                     basarili = true;

@@ -57,8 +57,13 @@ namespace EltaVio.Tests
                 Assert.Equal("0.15.10.0", Guncelleme.Yeni.surum);
                 Assert.Equal("0.15.10", Guncelleme.Kisa(Guncelleme.Yeni.surum));
                 Assert.Equal("0.15", Guncelleme.Kisa("0.15.0.0"));
+                // Lisans API'si olmayan site "güncel" sayılmaz.
+                Ortam.Yaz("BOOL/EltaVio/sunucu.txt", Ortam.Adres + "/yok");
+                Ortam.Al();
+                await Guncelleme.DenetleAsync(false, true);
+                Assert.Contains("EltaVio: could not check for updates: Unexpected server response (404).", Ortam.Al());
             }
-            finally { PrilaVan.Lisans.Ayar.Surum = surum; await Temizle(); }
+            finally { PrilaVan.Lisans.Ayar.Surum = surum; Ortam.Yaz("BOOL/EltaVio/sunucu.txt", Ortam.Adres); await Temizle(); }
         }
 
         [Fact]

@@ -106,6 +106,7 @@ namespace EltaVio.Tests
             Ortam.Tikla(Ortam.Bul(f, "Cancel"));
             Assert.True(Ortam.Bekle(() => Ortam.Bul(f, "Cancel") == null && !PrilaVan.Lisans.OnayBekleniyor));
             Assert.DoesNotContain("Waiting for approval", Ortam.Metinler(f));
+            Assert.DoesNotContain("declined", Ortam.Metinler(f));
 
             // Site kapalıyken.
             Ortam.Yaz("BOOL/EltaVio/sunucu.txt", "https://localhost:1");
