@@ -311,11 +311,11 @@ namespace PrilaVan
             };
 
             // Araç logosu varsa adın soluna, 52×52.
-            var _aracLogo = Resim(urun.UrunLogo);
-            if (_aracLogo != null)
+            var aracLogo = Resim(urun.UrunLogo);
+            if (aracLogo != null)
                 ustSatir.Rows[0].Cells.Insert(0, new TableCell(new ImageView
                 {
-                    Image = _aracLogo,
+                    Image = aracLogo,
                     Size = new Size(52, 52)
                 }));
 
@@ -402,7 +402,7 @@ namespace PrilaVan
             altBilgi.TextColor = soluk;
 
             // Bölümlerin görsel tekrarı: ince çizgi + küçük büyük harf başlık; bölümler arası biraz daha nefes.
-            var gövde = new StackLayout
+            var govde = new StackLayout
             {
                 Spacing = 10,
                 HorizontalContentAlignment = HorizontalAlignment.Stretch,
@@ -430,7 +430,7 @@ namespace PrilaVan
                     altBilgi
                 }
             };
-            Content = gövde;
+            Content = govde;
             Width = 680;
             gDurum.TextColor = yaziRengi;
             gNotlar.TextColor = soluk;

@@ -355,9 +355,9 @@ namespace PrilaVan
                           : AbonelikBitti ? PlanAdi(false, "Ücretsiz üyelik", "Free membership") + Dil.T(" (aboneliğin süresi doldu — yenileyince bütün özellikler açılır)",
                                 " (your subscription has expired — renew it to unlock all features)")
                           : PlanAdi(false, "Ücretsiz üyelik", "Free membership");
-            string gunler = (string.IsNullOrEmpty(l.ad) ? "" : l.ad + " · ") + plan;
+            string ilkSatir = (string.IsNullOrEmpty(l.ad) ? "" : l.ad + " · ") + plan;
             var gecerlilik = DateTimeOffset.FromUnixTimeSeconds(l.gecerlilik).ToLocalTime();
-            return gunler + (cevrimdisi
+            return ilkSatir + (cevrimdisi
                 ? string.Format(Dil.T("\nÇevrimdışı: son doğrulama {0:dd.MM.yyyy HH:mm} tarihine kadar geçerli.",
                     "\nOffline: the last verification remains valid until {0:dd.MM.yyyy HH:mm}."), gecerlilik)
                 : string.Format(Dil.T("\nDoğrulandı; {0:dd.MM.yyyy} tarihine kadar geçerli (her açılışta yenilenir).",
@@ -464,11 +464,11 @@ namespace PrilaVan
             {
                 try
                 {
-                    string olustural = Environment.MachineName + " · Rhino " + RhinoApp.ExeVersion.ToString();
+                    string cihazAdi = Environment.MachineName + " · Rhino " + RhinoApp.ExeVersion;
                     var r = await PostAsync("cihaz/baslat", new Dictionary<string, object>
                     {
                         ["cihaz_id"] = hesap.cihaz_id,
-                        ["cihaz_adi"] = olustural,
+                        ["cihaz_adi"] = cihazAdi,
                         ["surum"] = A.Surum
                     }, ct).ConfigureAwait(false);
                     int kod = r.Item1;
