@@ -318,8 +318,7 @@ namespace EltaVio
             Bekleme.Baslat(PrilaVan.Dil.T("Araç açılıyor…", "Opening tool…"));
             try
             {
-                bool ok = RhinoApp.RunScript("_-RunPythonScript \"" + yol + "\"", false);
-                return ok ? Result.Success : Result.Failure;
+                return RhinoApp.RunScript("_-RunPythonScript \"" + yol + "\"", false) ? Result.Success : Result.Failure;
             }
             finally { Bekleme.Bitir(); }
         }

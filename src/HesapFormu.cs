@@ -482,8 +482,7 @@ namespace PrilaVan
         void Yenile()
         {
             var urun = Lisans.Ayar;
-            string durumMetni = Lisans.DurumMetni();
-            durum.Text = Amp(durumMetni);
+            durum.Text = Amp(Lisans.DurumMetni());
 
             bool giris = Lisans.Giris;
             bool ucretli = Lisans.Ucretli;

@@ -218,17 +218,15 @@ namespace PrilaVan
                 }
                 catch
                 {
-                    string y = yol;
                     Durum(() => string.Format(Dil.T("Kurulum dosyası açılamadı; dosya burada: {0}",
-                        "Could not open the installer; the file is at {0}"), y));
+                        "Could not open the installer; the file is at {0}"), yol));
                 }
             }
             catch (Exception e)
             {
                 if (yol != null && !indi) try { File.Delete(yol); } catch { }
-                string m = e.Message;
                 Durum(e is HttpRequestException || e is TaskCanceledException ? SiteYok
-                    : () => Dil.T("İndirilemedi: ", "Download failed: ") + m);
+                    : () => Dil.T("İndirilemedi: ", "Download failed: ") + e.Message);
             }
             finally
             {
